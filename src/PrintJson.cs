@@ -35,9 +35,9 @@ namespace PrintHelper
         public PrintJson(string _strReportTempDirectory,string _strReportFileName)
         {
             strReportTempDirectory = _strReportTempDirectory;
-            if (strReportTempDirectory != "" && strReportTempDirectory.Substring(strReportTempDirectory.Length - 1, 1) != "\\")
+            if (strReportTempDirectory != "" && strReportTempDirectory.Substring(strReportTempDirectory.Length - 1, 1) != Path.DirectorySeparatorChar.ToString())
             {
-                strReportTempDirectory += "\\";
+                strReportTempDirectory += Path.DirectorySeparatorChar;
             }
             if (!Directory.Exists(strReportTempDirectory))
             {
@@ -319,9 +319,9 @@ namespace PrintHelper
         /// <param name="strPictureFilePath">传入第二个参数的图片路径</param>
         public void AddPictureSinglePrint(string strReportObjectName,string strPictureFileName,string strPictureFilePath)
         {
-            if (!strPictureFilePath.EndsWith("\\"))
+            if (!strPictureFilePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                strPictureFilePath += "\\";
+                strPictureFilePath += Path.DirectorySeparatorChar;
             }
             string strFileValue = PrintFunction.FileToString(strPictureFilePath + strPictureFileName);
             if (strFileValue != "")
@@ -407,9 +407,9 @@ namespace PrintHelper
             jSet.Add(new JProperty("DataSetIndex", iDataSetIndex));
             jSet.Add(new JProperty("FieldName", strFieldName));
             jaryPictureTableSet.Add(jSet);
-            if (!strFilePath.EndsWith("\\"))
+            if (!strFilePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                strFilePath += "\\";
+                strFilePath += Path.DirectorySeparatorChar;
             }
 
             foreach (DataRow dr in dtTable.Rows)

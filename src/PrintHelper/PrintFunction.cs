@@ -121,7 +121,7 @@ namespace PrintHelper
                                     string strVal = proInfos[j].GetValue(DtTable[i], null).ToString();
 
                                     strVal = strVal.Replace("\b", " ");
-                                    strVal = Regex.Replace(strVal, "", " ");
+                                    strVal = Regex.Replace(strVal, @"[\x00-\x08\x0B\x0C\x0E-\x1F]", " ");
                                     writer.WriteAttributeString(proInfos[j].Name, strVal);
                                 }
                             }
@@ -283,7 +283,7 @@ namespace PrintHelper
                                 {
                                     string strVal = o[i].ToString();
                                     strVal = strVal.Replace("\b", " ");
-                                    strVal = Regex.Replace(strVal, "", " ");
+                                    strVal = Regex.Replace(strVal, @"[\x00-\x08\x0B\x0C\x0E-\x1F]", " ");
                                     writer.WriteAttributeString(i.ColumnName, strVal);
                                 }
                             }
