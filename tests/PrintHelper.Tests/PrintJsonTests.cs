@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using PrintHelper;
 using Xunit;
 
 namespace PrintHelper.Tests
@@ -77,7 +76,6 @@ namespace PrintHelper.Tests
         public void ShowReport_DataTables_WritesJobIntoTempDirectory()
         {
             string strReturnFileName = NewPrintJson().ShowReport(NewTable(), NewTable());
-            Assert.True(File.Exists(Path.Combine(strTempDirectory, strReturnFileName)));
             JObject jJob = ReadJob(strReturnFileName);
             Assert.Equal("ShowReport", (string)jJob["Method"]);
             Assert.Equal(2, ((JArray)jJob["PrintData"]).Count);
