@@ -39,7 +39,7 @@ namespace PrintHelper
             {
                 strReportTempDirectory += Path.DirectorySeparatorChar;
             }
-            if (!Directory.Exists(strReportTempDirectory))
+            if (strReportTempDirectory != "" && !Directory.Exists(strReportTempDirectory))
             {
                 Directory.CreateDirectory(strReportTempDirectory);
             }
@@ -350,6 +350,10 @@ namespace PrintHelper
             jSet.Add(new JProperty("DataSetIndex", iDataSetIndex));
             jSet.Add(new JProperty("FieldName", strFieldName));
             jaryPictureTableSet.Add(jSet);
+            if (!strFilePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                strFilePath += Path.DirectorySeparatorChar;
+            }
 
             if (listData.Count == 0)
             {

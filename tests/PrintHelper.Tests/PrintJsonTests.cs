@@ -79,6 +79,10 @@ namespace PrintHelper.Tests
             JObject jJob = ReadJob(strReturnFileName);
             Assert.Equal("ShowReport", (string)jJob["Method"]);
             Assert.Equal(2, ((JArray)jJob["PrintData"]).Count);
+
+            string strCurrentFileName = new PrintJson("", Path.Combine(strTempDirectory, "r.fr3")).ShowReport(NewTable());
+            Assert.True(File.Exists(strCurrentFileName));
+            File.Delete(strCurrentFileName);
         }
 
         [Fact]
@@ -248,7 +252,7 @@ namespace PrintHelper.Tests
             objPrintJson.AddPictureSinglePrint("Logo", "a.png", strPictureDirectory);
             objPrintJson.AddPictureSinglePrint("Stamp", "none.png", strPictureDirectory);
             List<ItemRow> listData = new List<ItemRow> { new ItemRow { Picture = "a.png" }, new ItemRow { Picture = "" }, new ItemRow { Picture = "none.png" } };
-            objPrintJson.AddPictureIListToPrint("ItemPicture", listData, 1, "Picture", strPictureDirectory + Path.DirectorySeparatorChar);
+            objPrintJson.AddPictureIListToPrint("ItemPicture", listData, 1, "Picture", strPictureDirectory);
             DataTable dtTable = new DataTable();
             dtTable.Columns.Add("Picture", typeof(string));
             dtTable.Rows.Add("sub`b.png");
