@@ -361,10 +361,10 @@ namespace PrintHelper
             }
             Type type = listData[0].GetType();
             int iFieldIndex = -1;
-            System.Reflection.PropertyInfo[] propertyInfoArary = type.GetProperties();
-            for (int i = 0; i < propertyInfoArary.Length; i++)
+            System.Reflection.PropertyInfo[] propertyInfoArray = type.GetProperties();
+            for (int i = 0; i < propertyInfoArray.Length; i++)
             {
-                if (strFieldName.Trim() == propertyInfoArary[i].Name.Trim())
+                if (strFieldName.Trim() == propertyInfoArray[i].Name.Trim())
                 {
                     iFieldIndex = i;
                     break;
@@ -378,7 +378,7 @@ namespace PrintHelper
             
             for (int i = 0; i < listData.Count; i++)
             {
-                object objValue = propertyInfoArary[iFieldIndex].GetValue(listData[i], null);
+                object objValue = propertyInfoArray[iFieldIndex].GetValue(listData[i], null);
                 string strValue = objValue == null ? "" : objValue.ToString();
                 if (strValue == "")
                 {
