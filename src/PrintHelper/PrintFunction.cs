@@ -17,13 +17,13 @@ namespace PrintHelper
         /// <summary>
         /// 将List/IList转换为XML
         /// </summary>
-        /// <param name="DtTable">list</param>
+        /// <param name="listData">list</param>
         /// <returns>转换后的XML</returns>
-        public static string ListToXml<T>(IList<T> DtTable)
+        public static string ListToXml<T>(IList<T> listData)
         {
             StringBuilder sb = new StringBuilder();
             XmlWriterSettings setting = new XmlWriterSettings();
-            Type entType = DtTable.Count > 0 && DtTable[0] != null ? DtTable[0].GetType() : typeof(T);
+            Type entType = listData.Count > 0 && listData[0] != null ? listData[0].GetType() : typeof(T);
             setting.Indent = true;
             setting.OmitXmlDeclaration = true;
             PropertyInfo[] proInfos = entType.GetProperties();
@@ -98,12 +98,12 @@ namespace PrintHelper
                 writer.WriteEndElement();
                 writer.WriteStartElement("rs", "data", null);
                 //单行数据写入
-                for (i = 0; i < DtTable.Count; i++)
+                for (i = 0; i < listData.Count; i++)
                 {
                     writer.WriteStartElement("z", "row", null);
                     for (int j = 0; j < proInfos.Length; j++)
                     {
-                        object objVal = proInfos[j].GetValue(DtTable[i], null);
+                        object objVal = proInfos[j].GetValue(listData[i], null);
                         if (objVal != null && !Convert.IsDBNull(objVal))
                         {
                             strDataType = proInfos[j].PropertyType.ToString();
@@ -112,13 +112,13 @@ namespace PrintHelper
                             {
                                 if (strDataType == "System.DateTime")
                                 {
-                                    DateTime dVal = Convert.ToDateTime(proInfos[j].GetValue(DtTable[i], null));
+                                    DateTime dVal = Convert.ToDateTime(proInfos[j].GetValue(listData[i], null));
                                     string strVal = dVal.ToString("yyyy-MM-dd") + "T" + dVal.ToString("HH:mm:ss");
                                     writer.WriteAttributeString(proInfos[j].Name, strVal);
                                 }
                                 else
                                 {
-                                    string strVal = proInfos[j].GetValue(DtTable[i], null).ToString();
+                                    string strVal = proInfos[j].GetValue(listData[i], null).ToString();
 
                                     strVal = strVal.Replace("\b", " ");
                                     strVal = Regex.Replace(strVal, @"[\x00-\x08\x0B\x0C\x0E-\x1F]", " ");
@@ -158,91 +158,91 @@ namespace PrintHelper
                 writer.WriteAttributeString("name", "row");
                 writer.WriteAttributeString("content", "eltOnly");
                 writer.WriteAttributeString("rs", "updatable", null, "true");
-                foreach (DataColumn o in pTable.Columns)
+                foreach (DataColumn dc in pTable.Columns)
                 {
-                    if (o.DataType.Name == "Int64" ||
-                        o.DataType.Name == "Boolean" ||
-                        o.DataType.Name == "String" ||
-                        o.DataType.Name == "DateTime" ||
-                        o.DataType.Name == "Decimal" ||
-                        o.DataType.Name == "Double" ||
-                        o.DataType.Name == "Int32" ||
-                        o.DataType.Name == "Single" ||
-                        o.DataType.Name == "Int16" ||
-                        o.DataType.Name == "Byte")
+                    if (dc.DataType.Name == "Int64" ||
+                        dc.DataType.Name == "Boolean" ||
+                        dc.DataType.Name == "String" ||
+                        dc.DataType.Name == "DateTime" ||
+                        dc.DataType.Name == "Decimal" ||
+                        dc.DataType.Name == "Double" ||
+                        dc.DataType.Name == "Int32" ||
+                        dc.DataType.Name == "Single" ||
+                        dc.DataType.Name == "Int16" ||
+                        dc.DataType.Name == "Byte")
                     {
                         writer.WriteStartElement("s", "AttributeType", null);
-                        writer.WriteAttributeString("name", o.ColumnName);
-                        writer.WriteAttributeString("rs", "number", null, (o.Ordinal + 1).ToString());
+                        writer.WriteAttributeString("name", dc.ColumnName);
+                        writer.WriteAttributeString("rs", "number", null, (dc.Ordinal + 1).ToString());
                         writer.WriteAttributeString("rs", "nullable", null, "true");
                         writer.WriteAttributeString("rs", "maydefer", null, "true");
                         writer.WriteAttributeString("rs", "writeunknown", null, "true");
                         writer.WriteAttributeString("rs", "basetable", null, pTable.TableName);
-                        writer.WriteAttributeString("rs", "basecolumn", null, o.ColumnName);
-                        if (o.DataType.Name == "Int64")
+                        writer.WriteAttributeString("rs", "basecolumn", null, dc.ColumnName);
+                        if (dc.DataType.Name == "Int64")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "i8");
                             writer.WriteAttributeString("dt", "maxLength", null, "8");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Boolean")
+                        else if (dc.DataType.Name == "Boolean")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "boolean");
                             writer.WriteAttributeString("dt", "maxLength", null, "2");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "String")
+                        else if (dc.DataType.Name == "String")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "string");
-                            writer.WriteAttributeString("dt", "maxLength", null, o.MaxLength.ToString());
+                            writer.WriteAttributeString("dt", "maxLength", null, dc.MaxLength.ToString());
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "DateTime")
+                        else if (dc.DataType.Name == "DateTime")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "dateTime");
                             writer.WriteAttributeString("dt", "maxLength", null, "16");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Decimal")
+                        else if (dc.DataType.Name == "Decimal")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "number");
                             writer.WriteAttributeString("dt", "maxLength", null, "19");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Double")
+                        else if (dc.DataType.Name == "Double")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "float");
                             writer.WriteAttributeString("dt", "maxLength", null, "8");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Int32")
+                        else if (dc.DataType.Name == "Int32")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "int");
                             writer.WriteAttributeString("dt", "maxLength", null, "4");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Single")
+                        else if (dc.DataType.Name == "Single")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "r4");
                             writer.WriteAttributeString("dt", "maxLength", null, "4");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Int16")
+                        else if (dc.DataType.Name == "Int16")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "i2");
                             writer.WriteAttributeString("dt", "maxLength", null, "2");
                             writer.WriteEndElement();
                         }
-                        else if (o.DataType.Name == "Byte")
+                        else if (dc.DataType.Name == "Byte")
                         {
                             writer.WriteStartElement("s", "datatype", null);
                             writer.WriteAttributeString("dt", "type", null, "ui1");
@@ -255,36 +255,36 @@ namespace PrintHelper
                 writer.WriteEndElement();
                 writer.WriteEndElement();
                 writer.WriteStartElement("rs", "data", null);
-                foreach (DataRow o in pTable.Rows)
+                foreach (DataRow dr in pTable.Rows)
                 {
                     writer.WriteStartElement("z", "row", null);
-                    foreach (DataColumn i in pTable.Columns)
+                    foreach (DataColumn dc in pTable.Columns)
                     {
-                        if (!o.IsNull(i))
+                        if (!dr.IsNull(dc))
                         {
-                            if (i.DataType.Name == "Int64" ||
-                            i.DataType.Name == "Boolean" ||
-                            i.DataType.Name == "String" ||
-                            i.DataType.Name == "DateTime" ||
-                            i.DataType.Name == "Decimal" ||
-                            i.DataType.Name == "Double" ||
-                            i.DataType.Name == "Int32" ||
-                            i.DataType.Name == "Single" ||
-                            i.DataType.Name == "Int16" ||
-                            i.DataType.Name == "Byte")
+                            if (dc.DataType.Name == "Int64" ||
+                            dc.DataType.Name == "Boolean" ||
+                            dc.DataType.Name == "String" ||
+                            dc.DataType.Name == "DateTime" ||
+                            dc.DataType.Name == "Decimal" ||
+                            dc.DataType.Name == "Double" ||
+                            dc.DataType.Name == "Int32" ||
+                            dc.DataType.Name == "Single" ||
+                            dc.DataType.Name == "Int16" ||
+                            dc.DataType.Name == "Byte")
                             {
-                                if (i.DataType.Name == "DateTime")
+                                if (dc.DataType.Name == "DateTime")
                                 {
-                                    DateTime dVal = Convert.ToDateTime(o[i]);
+                                    DateTime dVal = Convert.ToDateTime(dr[dc]);
                                     string strVal = dVal.ToString("yyyy-MM-dd") + "T" + dVal.ToString("HH:mm:ss");
-                                    writer.WriteAttributeString(i.ColumnName, strVal);
+                                    writer.WriteAttributeString(dc.ColumnName, strVal);
                                 }
                                 else
                                 {
-                                    string strVal = o[i].ToString();
+                                    string strVal = dr[dc].ToString();
                                     strVal = strVal.Replace("\b", " ");
                                     strVal = Regex.Replace(strVal, @"[\x00-\x08\x0B\x0C\x0E-\x1F]", " ");
-                                    writer.WriteAttributeString(i.ColumnName, strVal);
+                                    writer.WriteAttributeString(dc.ColumnName, strVal);
                                 }
                             }
                         }
